@@ -56,6 +56,28 @@ namespace Geonoesis.WinForm.Tests
             return bitmap;
         }
 
+        static int PixelAt(Bitmap bitmap, int x, int y) => bitmap.GetPixel(x, y).ToArgb();
+
+        [Fact]
+        public void Paint_ShowsTheWholeFittedImageWithPointsAndLinesAtTheirPlaces()
+        {
+            var box = new Box(408, 312, Quarters(200, 100));
+            var iconBitmap = new Bitmap(16, 16);
+            using (var g = Graphics.FromImage(iconBitmap)) g.Clear(Color.Magenta);
+            box.Points.Add(new Point(150, 25, Icon.FromHandle(iconBitmap.GetHicon()), AnchorPoint.BottomRight) { Name = "P" });
+            box.Lines.Add(new Line { StartPoint = new PointF(10, 60), EndPoint = new PointF(90, 60), Pen = new Pen(Color.Black, 3), Label = "L" });
+            var shot = new Bitmap(408, 312);
+            box.DrawToBitmap(shot, new Rectangle(0, 0, 408, 312));
+
+            Assert.Equal(2.04f, box.ZoomInfo.Zoom);
+            var bottomRight = box.PictureToCurrentView(199, 99);
+            Assert.Equal(Color.Yellow.ToArgb(), PixelAt(shot, bottomRight.X, bottomRight.Y));
+            var anchor = box.PictureToCurrentView(150, 25);
+            Assert.Equal(Color.Magenta.ToArgb(), PixelAt(shot, anchor.X - 8, anchor.Y - 8));
+            var onLine = box.PictureToCurrentView(30, 60);
+            Assert.Equal(Color.Black.ToArgb(), PixelAt(shot, onLine.X, onLine.Y));
+        }
+
         [Fact]
         public void Image_FitsOnFirstSetResizeAndMiddleDoubleClick_AReplacementClearsOverlaysAndKeepsTheView()
         {

@@ -145,7 +145,7 @@ namespace Geonoesis.WinForm.Controls
 
                 if (e == null) return;
                 e.Graphics.InterpolationMode = this.InterpolationMode;
-                Rectangle viewport = new Rectangle(0, 0, _image.Width, _image.Height);
+                Rectangle viewport = ClientRectangle;
                 Rectangle target = ZoomInfo.TranformRectangle(viewport);
                 // The whole client area is the destination; the picture part seen through ZoomInfo
                 // is the source.
