@@ -153,14 +153,14 @@ namespace Geonoesis.WinForm.Controls
                 foreach (var point in this.Points)
                 {
                     var pointsToAnalize = new PointF[] { new PointF(point.PointF.X, point.PointF.Y) };
-                    ZoomInfo.ToMatrix().TransformPoints(pointsToAnalize);
+                    using (var matrix = ZoomInfo.ToMatrix()) matrix.TransformPoints(pointsToAnalize);
                     e.Graphics.DrawIcon(point.Icon, (int)pointsToAnalize[0].X + point.AnchorDx, (int)pointsToAnalize[0].Y + point.AnchorDy);
                     if(!string.IsNullOrEmpty(point.Name)) DrawText(point.Name, 7, e.Graphics, (int)(pointsToAnalize[0].X), (int)(pointsToAnalize[0].Y));
                 }
                 foreach (var line in this.Lines)
                 {
                     var pointsToAnalize = new PointF[] { line.StartPoint, line.EndPoint };
-                    ZoomInfo.ToMatrix().TransformPoints(pointsToAnalize);
+                    using (var matrix = ZoomInfo.ToMatrix()) matrix.TransformPoints(pointsToAnalize);
                     e.Graphics.DrawLine(line.Pen, pointsToAnalize[0], pointsToAnalize[1]);
                     // The label goes at the segment's midpoint, the average of both transformed
                     // ends.
@@ -271,10 +271,15 @@ namespace Geonoesis.WinForm.Controls
             // anchor.
             x += 5;
             y += 5;
-            var measurements = e.MeasureString(text, new Font(new FontFamily("Verdana"), size, FontStyle.Italic));
-            e.FillRectangle(Brushes.LightYellow, x-1, y-1, measurements.Width + 2, measurements.Height + 2);
-            e.DrawRectangle(new Pen(Brushes.Black), x - 1, y - 1, measurements.Width + 2, measurements.Height + 2);
-            e.DrawString(text, new Font(new FontFamily("Verdana"), size, FontStyle.Italic), Brushes.Red, x, y);
+            using (var fontFamily = new FontFamily("Verdana"))
+            using (var font = new Font(fontFamily, size, FontStyle.Italic))
+            using (var pen = new Pen(Brushes.Black))
+            {
+                var measurements = e.MeasureString(text, font);
+                e.FillRectangle(Brushes.LightYellow, x-1, y-1, measurements.Width + 2, measurements.Height + 2);
+                e.DrawRectangle(pen, x - 1, y - 1, measurements.Width + 2, measurements.Height + 2);
+                e.DrawString(text, font, Brushes.Red, x, y);
+            }
         }
 
         void DrawTextHalo(string text, Graphics e, int x, int y, float HaloSize)
