@@ -20,7 +20,7 @@ namespace Geonoesis.WinForm.Controls
         public Image Image { get => _image;
             // Replacing the image clears all points and lines. The view fits the image only when
             // no image was set before, so swapping images keeps the current zoom and pan.
-            set { var firstReferenced = _image == null; _image = value; Points?.Clear(); Lines?.Clear(); if (_image != null && firstReferenced) { ZoomAll(); }  else OnPaint(null); Invalidate(); }
+            set { var isFirstImage = _image == null; _image = value; Points?.Clear(); Lines?.Clear(); if (_image != null && isFirstImage) { ZoomAll(); }  else OnPaint(null); Invalidate(); }
         }
         private PointF _panBase = new PointF(0, 0);
         public bool EnableFocusOnMouseMove { get; set; } = true;
@@ -146,25 +146,25 @@ namespace Geonoesis.WinForm.Controls
                 if (e == null) return;
                 e.Graphics.InterpolationMode = this.InterpolationMode;
                 Rectangle viewport = ClientRectangle;
-                Rectangle target = ZoomInfo.TranformRectangle(viewport);
+                Rectangle source = ZoomInfo.TranformRectangle(viewport);
                 // The whole client area is the destination; the picture part seen through ZoomInfo
                 // is the source.
-                e.Graphics.DrawImage(_image, viewport, target, GraphicsUnit.Pixel);
+                e.Graphics.DrawImage(_image, viewport, source, GraphicsUnit.Pixel);
                 foreach (var point in this.Points)
                 {
-                    var pointsToAnalize = new PointF[] { new PointF(point.PointF.X, point.PointF.Y) };
-                    using (var matrix = ZoomInfo.ToMatrix()) matrix.TransformPoints(pointsToAnalize);
-                    e.Graphics.DrawIcon(point.Icon, (int)pointsToAnalize[0].X + point.AnchorDx, (int)pointsToAnalize[0].Y + point.AnchorDy);
-                    if(!string.IsNullOrEmpty(point.Name)) DrawText(point.Name, 7, e.Graphics, (int)(pointsToAnalize[0].X), (int)(pointsToAnalize[0].Y));
+                    var viewPoints = new PointF[] { new PointF(point.PointF.X, point.PointF.Y) };
+                    using (var matrix = ZoomInfo.ToMatrix()) matrix.TransformPoints(viewPoints);
+                    e.Graphics.DrawIcon(point.Icon, (int)viewPoints[0].X + point.AnchorDx, (int)viewPoints[0].Y + point.AnchorDy);
+                    if(!string.IsNullOrEmpty(point.Name)) DrawText(point.Name, 7, e.Graphics, (int)(viewPoints[0].X), (int)(viewPoints[0].Y));
                 }
                 foreach (var line in this.Lines)
                 {
-                    var pointsToAnalize = new PointF[] { line.StartPoint, line.EndPoint };
-                    using (var matrix = ZoomInfo.ToMatrix()) matrix.TransformPoints(pointsToAnalize);
-                    e.Graphics.DrawLine(line.Pen, pointsToAnalize[0], pointsToAnalize[1]);
+                    var viewPoints = new PointF[] { line.StartPoint, line.EndPoint };
+                    using (var matrix = ZoomInfo.ToMatrix()) matrix.TransformPoints(viewPoints);
+                    e.Graphics.DrawLine(line.Pen, viewPoints[0], viewPoints[1]);
                     // The label goes at the segment's midpoint, the average of both transformed
                     // ends.
-                    if (!string.IsNullOrEmpty(line.Label)) DrawText(line.Label, 9, e.Graphics, (int)(pointsToAnalize.Average(x => x.X)), (int)(pointsToAnalize.Average(x => x.Y)));
+                    if (!string.IsNullOrEmpty(line.Label)) DrawText(line.Label, 9, e.Graphics, (int)(viewPoints.Average(x => x.X)), (int)(viewPoints.Average(x => x.Y)));
                 }
                 base.OnPaint(e);
             }
@@ -224,11 +224,11 @@ namespace Geonoesis.WinForm.Controls
             if (e.Button == MouseButtons.Middle)
             {
 
-                var base2 = CurrentViewToPicture(e.X, e.Y);
+                var cursorPicturePoint = CurrentViewToPicture(e.X, e.Y);
                 // Shift the offset so the pressed picture point returns under the cursor. Rounding
                 // to int can leave up to one picture unit of drift.
-                ZoomInfo.X += (int)(_panBase.X - base2.X);
-                ZoomInfo.Y += (int)(_panBase.Y - base2.Y);
+                ZoomInfo.X += (int)(_panBase.X - cursorPicturePoint.X);
+                ZoomInfo.Y += (int)(_panBase.Y - cursorPicturePoint.Y);
                 this.ZoomChanged?.Invoke(this, new ZoomChangedEvenArgs(this.ZoomInfo));
                 Invalidate();
                 return;
@@ -265,7 +265,7 @@ namespace Geonoesis.WinForm.Controls
         {
             ZoomAll();
         }
-        void DrawText(string text, int size, Graphics e, int x, int y)
+        void DrawText(string text, int size, Graphics graphics, int x, int y)
         {
             // The label box starts 5 pixels right of and below the anchor, so it does not hide the
             // anchor.
@@ -275,14 +275,14 @@ namespace Geonoesis.WinForm.Controls
             using (var font = new Font(fontFamily, size, FontStyle.Italic))
             using (var pen = new Pen(Brushes.Black))
             {
-                var measurements = e.MeasureString(text, font);
-                e.FillRectangle(Brushes.LightYellow, x-1, y-1, measurements.Width + 2, measurements.Height + 2);
-                e.DrawRectangle(pen, x - 1, y - 1, measurements.Width + 2, measurements.Height + 2);
-                e.DrawString(text, font, Brushes.Red, x, y);
+                var measurements = graphics.MeasureString(text, font);
+                graphics.FillRectangle(Brushes.LightYellow, x-1, y-1, measurements.Width + 2, measurements.Height + 2);
+                graphics.DrawRectangle(pen, x - 1, y - 1, measurements.Width + 2, measurements.Height + 2);
+                graphics.DrawString(text, font, Brushes.Red, x, y);
             }
         }
 
-        void DrawTextHalo(string text, Graphics e, int x, int y, float HaloSize)
+        void DrawTextHalo(string text, Graphics graphics, int x, int y, float HaloSize)
         {
             Bitmap bmp = new Bitmap(ClientSize.Width / 5, ClientSize.Height / 5);
             GraphicsPath path = new GraphicsPath();
@@ -296,10 +296,10 @@ namespace Geonoesis.WinForm.Controls
             bmpGraph.FillPath(Brushes.White, path);
             bmpGraph.Dispose();
 
-            e.SmoothingMode = SmoothingMode.AntiAlias;
-            e.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            e.DrawImage(bmp, ClientRectangle, 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel);
-            e.FillPath(Brushes.Red, path);
+            graphics.SmoothingMode = SmoothingMode.AntiAlias;
+            graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+            graphics.DrawImage(bmp, ClientRectangle, 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel);
+            graphics.FillPath(Brushes.Red, path);
             path.Dispose();
         }
     }
