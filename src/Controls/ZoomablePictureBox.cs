@@ -90,15 +90,15 @@ namespace Geonoesis.WinForm.Controls
         public ZoomablePictureBox() : base()
         {
             try { SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.DoubleBuffer, true); MouseDoubleClick += OnMouseDoubleClick; MouseWheel += OnMouseWheel; MouseDown += OnMouseDown; MouseMove += OnMouseMove; MouseUp += OnMouseUp; Resize += OnResize; }
-            catch (Exception e) { }
+            catch (Exception) { }
         }
         /// <summary>
         /// Inverse of the view mapping. Example: Zoom 2, X 100, view x 50 gives picture x 125.
         /// </summary>
         public PointF CurrentViewToPicture(int x, int y)
         {
-            float x1 = (float)(x / ZoomInfo.Zoom + ZoomInfo.X);
-            float y1 = (float)(y / ZoomInfo.Zoom + ZoomInfo.Y);
+            float x1 = x / ZoomInfo.Zoom + ZoomInfo.X;
+            float y1 = y / ZoomInfo.Zoom + ZoomInfo.Y;
             return new PointF(x1, y1);
         }
         public System.Drawing.Point PictureToCurrentView(double x, double y)
@@ -121,7 +121,7 @@ namespace Geonoesis.WinForm.Controls
             }
         }
 
-        public void ZoomTo(System.Drawing.PointF point, float zoom)
+        public void ZoomTo(PointF point, float zoom)
         {
             ZoomInfo.Zoom = zoom;
             // Centres the given picture point in the view. Integer division halves Width before
@@ -152,7 +152,7 @@ namespace Geonoesis.WinForm.Controls
                 e.Graphics.DrawImage(_image, viewport, source, GraphicsUnit.Pixel);
                 foreach (var point in this.Points)
                 {
-                    var viewPoints = new PointF[] { new PointF(point.PointF.X, point.PointF.Y) };
+                    var viewPoints = new PointF[] { point.PointF };
                     using (var matrix = ZoomInfo.ToMatrix()) matrix.TransformPoints(viewPoints);
                     e.Graphics.DrawIcon(point.Icon, (int)viewPoints[0].X + point.AnchorDx, (int)viewPoints[0].Y + point.AnchorDy);
                     if(!string.IsNullOrEmpty(point.Name)) DrawText(point.Name, 7, e.Graphics, (int)(viewPoints[0].X), (int)(viewPoints[0].Y));
@@ -168,7 +168,7 @@ namespace Geonoesis.WinForm.Controls
                 }
                 base.OnPaint(e);
             }
-            catch (Exception e1)
+            catch (Exception)
             {
 
             }
